@@ -97,7 +97,7 @@ namespace BELROREL.DICOMSDK.Login
         public static byte ConvertRightStringToByte(string userRightString)
         {
             byte userRight = 0;
-            if (userRightString.Length == 8)//二进制的形式
+            if (userRightString != null && userRightString.Length == 8)//二进制的形式
                 userRight = Convert.ToByte(userRightString, 2);
             else//16进制的形式
                 byte.TryParse(userRightString, System.Globalization.NumberStyles.HexNumber, null, out userRight);

@@ -55,6 +55,7 @@ namespace BELROREL.DICOMSDK.Login.Tests
         {
             Assert.True(_manager.AddUser(new LoginUser { UserID = "u1", UserName = "one", Password = "p1", UserRight = "10000001" }));
             Assert.True(_manager.AddUser(new LoginUser { UserID = "u2", UserName = "two", Password = "p2", UserRight = "1" }));
+            Assert.True(_manager.AddUser(new LoginUser { UserID = "u3", UserName = "three" }));
             Assert.True(_manager.UpdateUser(new LoginUser { UserID = "u2", UserName = "second" }));
 
             LoginUser two = Assert.Single(_manager.FindUser(new LoginUser { UserID = "u2" }));
@@ -65,9 +66,11 @@ namespace BELROREL.DICOMSDK.Login.Tests
             var admins = _manager.FindUser(new LoginUser { UserRight = "10000000" }).Select(u => u.UserID);
             Assert.Contains("u1", admins);
             Assert.DoesNotContain("u2", admins);
+            Assert.DoesNotContain("u3", admins);
 
             Assert.True(_manager.DeleteUser(two));
             Assert.True(_manager.DeleteUser("u1"));
+            Assert.True(_manager.DeleteUser("u3"));
             Assert.Empty(_manager.FindUser(new LoginUser { UserName = "one" }));
             Assert.Empty(_manager.FindUser(new LoginUser { UserName = "second" }));
         }
