@@ -216,7 +216,7 @@ namespace BELROREL.DICOMSDK.Login
             user.Password = DefaultPassword;
             user.UserDescription = UserRightEnum.Administrator.ToString();
             user.UserID = (count++).ToString("0000");
-            user.UserRight = string.Format("{0:x}", (UserRightEnum)(UserRightEnum.Administrator | UserRightEnum.User));
+            user.UserRight = string.Format("{0:x}", UserRightEnum.Administrator | UserRightEnum.User);
             AddUser(user);
 
             user.GroupID = ((int)UserGroupEnum.RDWe).ToString("00");
