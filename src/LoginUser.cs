@@ -33,15 +33,12 @@ namespace BELROREL.DICOMSDK.Login
         }
         public bool CheckRight(UserRightEnum rightEnum)
         {
-            bool result = false;
-
             if (string.IsNullOrEmpty(UserRight))
-                return result;
+                return false;
 
             byte userbyte = LoginUser.ConvertRightStringToByte(UserRight);
             byte enumberbyte = LoginUser.ConvertUserRightEnumToByte(rightEnum);
-            result = (userbyte & enumberbyte) > 0;
-            return result;
+            return (userbyte & enumberbyte) > 0;
         }
 
         public string ToJosnString()
@@ -61,9 +58,7 @@ namespace BELROREL.DICOMSDK.Login
             if (GroupID != null)
                 encoder["GroupID"] = GroupID;
 
-            string ackMessage = encoder.ToString();
-
-            return ackMessage;
+            return encoder.ToString();
         }
         public override string ToString()
         {
@@ -90,9 +85,7 @@ namespace BELROREL.DICOMSDK.Login
         {
             JsonDecoder<LoginUser> decoder = new JsonDecoder<LoginUser>(ackMessage);
 
-            List<LoginUser> result = decoder.GetValue();
-
-            return result;
+            return decoder.GetValue();
         }
         public static byte ConvertRightStringToByte(string userRightString)
         {
@@ -106,27 +99,15 @@ namespace BELROREL.DICOMSDK.Login
         }
         public static byte ConvertUserRightEnumToByte(UserRightEnum userRightEnum)
         {
-            byte userRight = 0;
-
-            userRight = Convert.ToByte(ConvertUserRightEnumToString(userRightEnum), 2);
-
-            return userRight;
+            return Convert.ToByte(ConvertUserRightEnumToString(userRightEnum), 2);
         }
         public static string ConvertUserRightEnumToString(UserRightEnum userRightEnum)
         {
-            string result = "";
-
-            result = string.Format("{0:x}", userRightEnum);
-
-            return result;
+            return string.Format("{0:x}", userRightEnum);
         }
         public static string ConvertByteToUserRightString(byte b)
         {
-            string result = "";
-
-            result = Convert.ToString(b, 2);
-
-            return result;
+            return Convert.ToString(b, 2);
         }
     }
     public enum UserRightEnum

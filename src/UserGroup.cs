@@ -38,17 +38,13 @@ namespace BELROREL.DICOMSDK.Login
             if (GroupDescription != null)
                 encoder["GroupDescription"] = GroupDescription;
 
-            string ackMessage = encoder.ToString();
-
-            return ackMessage;
+            return encoder.ToString();
         }
         public static List<UserGroup> ToGroupList(string ackMessage)
         {
             JsonDecoder<UserGroup> decoder = new JsonDecoder<UserGroup>(ackMessage);
 
-            List<UserGroup> result = decoder.GetValue();
-
-            return result;
+            return decoder.GetValue();
         }
         public override string ToString()
         {

@@ -18,16 +18,13 @@ namespace BELROREL.DICOMSDK.Login
 
         public static UserManager CreateLocalUserManager()
         {
-            UserManager result = new UserManager("127.0.0.1", BUSClient.GetDefCommandPort());
-
-            return result;
+            return new UserManager("127.0.0.1", BUSClient.GetDefCommandPort());
         }
         public static string DefaultPassword = "0000";
 
         public bool Echo()
         {
-            bool result = BUSCEcho.CEcho("LoginServer", _ipAddress, _port);
-            return result;
+            return BUSCEcho.CEcho("LoginServer", _ipAddress, _port);
         }
         #region User
         public bool AddUser(LoginUser user)
