@@ -37,8 +37,8 @@ namespace BELROREL.DICOMSDK.Login
                 return false;
 
             byte userbyte = LoginUser.ConvertRightStringToByte(UserRight);
-            byte enumberbyte = LoginUser.ConvertUserRightEnumToByte(rightEnum);
-            return (userbyte & enumberbyte) > 0;
+            byte enumByte = LoginUser.ConvertUserRightEnumToByte(rightEnum);
+            return (userbyte & enumByte) > 0;
         }
 
         public string ToJosnString()
